@@ -464,18 +464,19 @@ namespace BarCodeOneClick_PT980
             {
                 // Each COM object is released and Excel is quit so the Excel process does not stay
                 // running after the conversion.
-                if (sheet != null)
+                if (sheet != null && Marshal.IsComObject(sheet))
                 {
                     Marshal.ReleaseComObject(sheet);
                 }
-                if (book != null)
+                if (book != null && Marshal.IsComObject(book))
                 {
                     Marshal.ReleaseComObject(book);
                 }
                 if (app != null)
                 {
                     app.Quit();
-                    Marshal.ReleaseComObject(app);
+                    if (Marshal.IsComObject(app))
+                        Marshal.ReleaseComObject(app);
                 }
 
                 sheet = null;
@@ -1479,18 +1480,19 @@ namespace BarCodeOneClick_PT980
             }
             finally
             {
-                if (sheet != null)
+                if (sheet != null && Marshal.IsComObject(sheet))
                 {
                     Marshal.ReleaseComObject(sheet);
                 }
-                if (book != null)
+                if (book != null && Marshal.IsComObject(book))
                 {
                     Marshal.ReleaseComObject(book);
                 }
                 if (app != null)
                 {
                     app.Quit();
-                    Marshal.ReleaseComObject(app);
+                    if (Marshal.IsComObject(app))
+                        Marshal.ReleaseComObject(app);
                 }
 
                 sheet = null;
