@@ -71,10 +71,9 @@ namespace System.Data.OleDb
             }
             DataTable table = new DataTable("Tables");
             table.Columns.Add("TABLE_NAME", typeof(string));
-            table.Columns.Add("TABLE_TYPE", typeof(string));
             for (int i = 0; i < workbook.NumberOfSheets; i++)
             {
-                table.Rows.Add(workbook.GetSheetName(i) + "$", "TABLE");
+                table.Rows.Add(workbook.GetSheetName(i) + "$");
             }
             return table;
         }
@@ -157,15 +156,12 @@ namespace System.Data.OleDb
                 connection.Open();
                 sheet = connection.ReadSheet(match.Groups["table"].Value);
             }
-            foreach (string column in new[] { match.Groups["where"].Value, match.Groups["order"].Value })
-            {
-                if (!sheet.Columns.Contains(column))
-                {
-                    throw new InvalidOperationException("No value given for one or more required parameters.");
-                }
-            }
             string where = match.Groups["where"].Value;
             string order = match.Groups["order"].Value;
+            if (!sheet.Columns.Contains(where) || !sheet.Columns.Contains(order))
+            {
+                throw new InvalidOperationException("No value given for one or more required parameters.");
+            }
             DataTable result = sheet.Clone();
             foreach (DataRow row in sheet.Rows.Cast<DataRow>()
                 .Where(r => r[where] != DBNull.Value)
