@@ -225,7 +225,8 @@ namespace Microsoft.Office.Interop.Excel
             }
             set
             {
-                ICell cell = Sheet.Cell(FirstRow + Convert.ToInt32(RowIndex) - 1, FirstColumn + Convert.ToInt32(ColumnIndex) - 1);
+                Range target = (Range)this[RowIndex, ColumnIndex];
+                ICell cell = Sheet.Cell(target.FirstRow, target.FirstColumn);
                 if (value == null)
                 {
                     cell.SetCellType(CellType.Blank);

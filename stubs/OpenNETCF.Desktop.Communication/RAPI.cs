@@ -43,7 +43,7 @@ namespace OpenNETCF.Desktop.Communication
 
         private void Poll()
         {
-            bool now = RAPI.DeviceRoot != null && Directory.Exists(RAPI.DeviceRoot);
+            bool now = RAPI.DeviceFolderExists;
             if (present == now)
             {
                 return;
@@ -79,7 +79,6 @@ namespace OpenNETCF.Desktop.Communication
         private const uint GENERIC_WRITE = 0x40000000;
         private const int CREATE_NEW = 1;
         private const int CREATE_ALWAYS = 2;
-        private const int OPEN_EXISTING = 3;
 
         private static readonly Dictionary<int, FileStream> handles = new Dictionary<int, FileStream>();
         private static int lastHandle;
@@ -87,9 +86,14 @@ namespace OpenNETCF.Desktop.Communication
         private ActiveSync activeSync;
         private bool connected;
 
-        internal static string DeviceRoot
+        private static string DeviceRoot
         {
             get { return Environment.GetEnvironmentVariable("RAPI_DEVICE_DIR"); }
+        }
+
+        internal static bool DeviceFolderExists
+        {
+            get { return DeviceRoot != null && Directory.Exists(DeviceRoot); }
         }
 
         /// <summary>
@@ -108,7 +112,7 @@ namespace OpenNETCF.Desktop.Communication
 
         public bool DevicePresent
         {
-            get { return DeviceRoot != null && Directory.Exists(DeviceRoot); }
+            get { return DeviceFolderExists; }
         }
 
         public void Connect()
@@ -170,6 +174,7 @@ namespace OpenNETCF.Desktop.Communication
 
         public static IntPtr CeCreateFile(string lpFileName, uint dwDesiredAccess, int dwShareMode, int lpSecurityAttributes, int dwCreationDisposition, int dwFlagsAndAttributes, int hTemplateFile)
         {
+            // OPEN_EXISTING (3), like any other disposition, opens a file that must exist.
             FileMode mode = dwCreationDisposition == CREATE_NEW ? FileMode.CreateNew
                 : dwCreationDisposition == CREATE_ALWAYS ? FileMode.Create
                 : FileMode.Open;

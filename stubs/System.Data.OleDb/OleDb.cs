@@ -100,12 +100,14 @@ namespace System.Data.OleDb
                     columns = Math.Max(columns, row.LastCellNum);
                 }
             }
+            Func<IRow, int, string> text = (row, c) =>
+                row == null || row.GetCell(c) == null ? "" : formatter.FormatCellValue(row.GetCell(c), evaluator);
             DataTable table = new DataTable("Table");
             int first = sheet.FirstRowNum;
+            IRow headerRow = header ? sheet.GetRow(first) : null;
             for (int c = 0; c < columns; c++)
             {
-                ICell cell = header && sheet.GetRow(first) != null ? sheet.GetRow(first).GetCell(c) : null;
-                string name = cell == null ? "" : formatter.FormatCellValue(cell, evaluator);
+                string name = text(headerRow, c);
                 table.Columns.Add(name == "" ? "F" + (c + 1) : name, typeof(string));
             }
             for (int r = header ? first + 1 : first; r <= sheet.LastRowNum; r++)
@@ -114,9 +116,8 @@ namespace System.Data.OleDb
                 DataRow dataRow = table.NewRow();
                 for (int c = 0; c < columns; c++)
                 {
-                    ICell cell = row == null ? null : row.GetCell(c);
-                    string text = cell == null ? "" : formatter.FormatCellValue(cell, evaluator);
-                    dataRow[c] = text == "" ? (object)DBNull.Value : text;
+                    string value = text(row, c);
+                    dataRow[c] = value == "" ? (object)DBNull.Value : value;
                 }
                 table.Rows.Add(dataRow);
             }
