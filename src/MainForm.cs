@@ -785,6 +785,7 @@ namespace BarCodeOneClick_PT980
             using (FileStream fs = new FileStream(Tools.downloadDirectory + Tools.SetFileName, FileMode.CreateNew))
             {
                 StreamWriter sw = new StreamWriter(fs, Encoding.Default);                
+                sw.NewLine = "\r\n";
 
                 // The settings file is "[Columns]", then "name=" with the column names, then
                 // "len=" with Tools.Cell_Length repeated once per column. All are comma-separated

@@ -54,8 +54,8 @@ namespace BarCodeOneClick_PT980.Tests
 
                 Assert.Equal(new[] { "下载文件到扫描枪完毕。" }, app.Run(app.Form.DownloadData, "Sheet2$"));
 
-                Assert.Equal(new[] { "[Columns]", "name=条码,名称", "len=60,60" },
-                    File.ReadAllLines(app.DeviceFile("set.ini"), Encoding.Default));
+                Assert.Equal("[Columns]\r\nname=条码,名称\r\nlen=60,60\r\n",
+                    File.ReadAllText(app.DeviceFile("set.ini"), Encoding.Default));
                 Assert.Equal(Field("A1") + "\t" + Field("电脑") + "\r\n" + Field("B2") + "\t" + Field("打印机") + "\r\n",
                     File.ReadAllText(app.DeviceFile("in.txt"), Encoding.Default));
             }
