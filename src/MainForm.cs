@@ -879,6 +879,7 @@ namespace BarCodeOneClick_PT980
             {
                 if (MessageBox.Show("条码枪中已存在扫描过的数据是否继续？如继续将清除已扫描的数据。", "提醒", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                 {
+                    m_rapi.Disconnect();
                     return false;
                 }
 
@@ -920,6 +921,7 @@ namespace BarCodeOneClick_PT980
             catch (Exception err)
             {
                 MessageBox.Show(err.Message);
+                return false;
             }
             finally
             {
@@ -966,11 +968,12 @@ namespace BarCodeOneClick_PT980
             while (bytesRead > 0)
             {
                 readBytes += bytesRead;
-                // CeWriteFile returns non-zero on success. On failure the handle is closed before
-                // throwing, since the code after the loop is not reached.
+                // CeWriteFile returns non-zero on success. On failure the handle and the local file
+                // are closed before throwing, since the code after the loop is not reached.
                 if (!Convert.ToBoolean(RAPI.CeWriteFile(hDevFile, fileData, bytesRead, ref bytesWritten, 0)))
                 {
                     RAPI.CeCloseHandle(hDevFile);
+                    localFile.Close();
                     throw new RAPIException("Could not write to remote file");
                 }
                 try
@@ -1472,7 +1475,8 @@ namespace BarCodeOneClick_PT980
             }
             catch (System.Runtime.InteropServices.COMException e)
             {
-                book.Close(false, Missing.Value, Missing.Value);
+                if (book != null)
+                    book.Close(false, Missing.Value, Missing.Value);
                 if (e.ErrorCode != -2146827284)
                 {
                     MessageBox.Show(e.Message);

@@ -121,12 +121,12 @@ namespace BarCodeOneClick_PT980
                         
                     }
                     String strCom;
+                    // The filter and sort need a column named 条码, which only HDR=Yes gives. With
+                    // HDR=No the columns get generic names, so the whole sheet is read as it is.
+                    String strWhere = isTitleOrDataOfFirstRow ? " where 条码<>'' order by 条码" : "";
                     if (objTable.Rows.Count == 1)
                     {
-                        // The filter and sort need a column named 条码, so they only work when
-                        // HDR=Yes. With HDR=No the columns get generic names and the query throws,
-                        // which the catch turns into null.
-                        strCom = "select * from [" + excelSheets[0] + "] where 条码<>'' order by 条码";
+                        strCom = "select * from [" + excelSheets[0] + "]" + strWhere;
                     }
                     else
                     {
@@ -144,7 +144,7 @@ namespace BarCodeOneClick_PT980
                         {
                             return null;
                         }
-                        strCom = "select * from [" + fm.retsel + "] where 条码<>'' order by 条码";
+                        strCom = "select * from [" + fm.retsel + "]" + strWhere;
                     }
                     OleDbDataAdapter myCommand = new OleDbDataAdapter(strCom, strConn);
 

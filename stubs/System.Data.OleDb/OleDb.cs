@@ -1,7 +1,7 @@
 // Stand-in for the Jet 4.0 OLE DB provider reading an Excel 8.0 (.xls) workbook. Mono does not
 // implement System.Data.OleDb, so this file is compiled into the program and its types take the
-// place of System.Data's (warning CS0436). It reads the workbook with NPOI and runs the one query
-// form the program sends: select * from [sheet$] where COL<>'' order by COL.
+// place of System.Data's (warning CS0436). It reads the workbook with NPOI and runs the query
+// forms the program sends: select * from [sheet$], optionally with where COL<>'' order by COL.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
@@ -128,7 +128,7 @@ namespace System.Data.OleDb
     public class OleDbDataAdapter
     {
         private static readonly Regex Query = new Regex(
-            @"^\s*select\s+\*\s+from\s+\[(?<table>[^\]]+)\]\s+where\s+(?<where>\S+?)\s*<>\s*''\s+order\s+by\s+(?<order>\S+)\s*$",
+            @"^\s*select\s+\*\s+from\s+\[(?<table>[^\]]+)\](\s+where\s+(?<where>\S+?)\s*<>\s*''\s+order\s+by\s+(?<order>\S+))?\s*$",
             RegexOptions.IgnoreCase);
 
         private readonly string selectCommandText;
@@ -141,8 +141,9 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// Keeps the rows whose WHERE column is not empty, ordered by the ORDER BY column as text,
-        /// and adds them to the data set as "Table". Returns the number of rows.
+        /// Keeps the rows whose WHERE column is not empty, ordered by the ORDER BY column as text (all
+        /// rows in sheet order when there is no WHERE), and adds them to the data set as "Table".
+        /// Returns the number of rows.
         /// </summary>
         public int Fill(DataSet dataSet)
         {
@@ -156,6 +157,11 @@ namespace System.Data.OleDb
             {
                 connection.Open();
                 sheet = connection.ReadSheet(match.Groups["table"].Value);
+            }
+            if (!match.Groups["where"].Success)
+            {
+                dataSet.Tables.Add(sheet);
+                return sheet.Rows.Count;
             }
             string where = match.Groups["where"].Value;
             string order = match.Groups["order"].Value;

@@ -58,6 +58,15 @@ namespace BarCodeOneClick_PT980.Tests
                     File.ReadAllText(app.DeviceFile("set.ini"), Encoding.Default));
                 Assert.Equal(Field("A1") + "\t" + Field("电脑") + "\r\n" + Field("B2") + "\t" + Field("打印机") + "\r\n",
                     File.ReadAllText(app.DeviceFile("in.txt"), Encoding.Default));
+
+                // A copy that fails on the device is not reported as completed.
+                File.Delete(app.DeviceFile("in.txt"));
+                Directory.CreateDirectory(app.DeviceFile("in.txt"));
+                Assert.Equal(new[] { "无法打开远程文件" }, app.Run(app.Form.DownloadData, "Sheet2$"));
+
+                // With the first row as data, the whole sheet is read under generic column names.
+                string path = Workbook(app, new[] { new[] { "条码", "名称" }, new[] { null, "无条码" } });
+                Assert.Equal(new object[] { "条码", "名称" }, Tools.ExcelToDataTable(path, false, app.Form).Rows[0].ItemArray);
             }
         }
 
