@@ -717,10 +717,10 @@ namespace BarCodeOneClick_PT980
             {
                 InvokeMomentLabel callback = new InvokeMomentLabel(UpdateMoment);
                 Invoke(callback, lblMoment, "开始准备数据(1/4)");
-                DataTable b = Tools.ExcelToDataTable(OFD.FileName,true,this);
+                DataTable dt = Tools.ExcelToDataTable(OFD.FileName,true,this);
                 // A null table or one with no rows ends the run before anything is written, and
                 // the stage label is reset.
-                if (b == null || b.Rows.Count == 0)
+                if (dt == null || dt.Rows.Count == 0)
                 {
                     Invoke(callback, lblMoment, "未开始");
                     MessageBox.Show("打开文件失败，请检查是否有条码数据！", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -728,7 +728,7 @@ namespace BarCodeOneClick_PT980
                 else
                 {
                     Invoke(callback, lblMoment, "开始写入数据(2/4)");
-                    WriteFile(b);
+                    WriteFile(dt);
                      
                     Invoke(callback, lblMoment, "开始传输数据(3/4)"); 
                     // The completion stage and message appear only when the transfer returns true.
