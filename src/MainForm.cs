@@ -650,7 +650,7 @@ namespace BarCodeOneClick_PT980
                 // Converting to decimal avoids integer division. 3 of 8 gives 37.5, which the cast
                 // truncates to 37. The designer keeps the default Maximum of 100, so the value is
                 // a percentage.
-                pb.Value = (int)((decimal)processed / (decimal)total * 100);
+                pb.Value = (int)((decimal)processed / total * 100);
             }
             pb.Update();
         }
@@ -987,7 +987,7 @@ namespace BarCodeOneClick_PT980
                     bytesRead = 0;
                 }
 
-                writeBytes += (long)bytesWritten;
+                writeBytes += bytesWritten;
                 Invoke(callback, writeBytes, totalSize, pddownload, lblcount); 
             }
 
@@ -1040,7 +1040,7 @@ namespace BarCodeOneClick_PT980
                     throw new RAPIException("Failed to read device data");
                 }
 
-                readBytes += (long)bytesRead;
+                readBytes += bytesRead;
                 Invoke(callback, readBytes, totalSize, pbupload, lblUpCount); 
             }
 
@@ -1564,7 +1564,7 @@ namespace BarCodeOneClick_PT980
         private void MainForm_Load(object sender, EventArgs e)
         {
             // Appends the assembly's product version to the title.
-            this.Text = this.Text + "    版本：" + Application.ProductVersion.ToString();
+            this.Text = this.Text + "    版本：" + Application.ProductVersion;
         }
     }
 }
